@@ -1,6 +1,5 @@
 using Microsoft.LightSwitch;
 using Microsoft.LightSwitch.Framework.Server;
-using Microsoft.LightSwitch.Security.Server;
 using System.ComponentModel.DataAnnotations;
 
 namespace DevExpress.XtraReports.LightSwitch.Server.Entities

@@ -1,6 +1,5 @@
 using DevExpress.XtraPrinting;
 using DevExpress.XtraPrinting.Native;
-using DevExpress.XtraReports.Native.Parameters;
 using DevExpress.XtraReports.Service.Native;
 using DevExpress.XtraReports.Service;
 using DevExpress.XtraReports.UI;
