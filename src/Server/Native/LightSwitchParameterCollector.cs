@@ -28,14 +28,14 @@ namespace DevExpress.XtraReports.LightSwitch.Server.Native {
 			XtraReport report = control as XtraReport;
 			if(report == null)
 				yield break;
-			// Formatting rules and calculated fields are not deduplicated, so each one yields its
-			// parameters.
+			// The data sources of formatting rules and calculated fields are not deduplicated, so
+			// each one yields its query parameters.
 			foreach(FormattingRule fr in report.FormattingRules) {
-				foreach(ParameterPath pp in GetDataSourceParameters(fr, ConcatPath(path, control.Name, fr.Name)))
+				foreach(ParameterPath pp in GetDataSourceParameters(fr.DataSource, ConcatPath(path, control.Name, fr.Name)))
 					yield return pp;
 			}
 			foreach(CalculatedField cf in report.CalculatedFields) {
-				foreach(ParameterPath pp in GetDataSourceParameters(cf, ConcatPath(path, control.Name, cf.Name)))
+				foreach(ParameterPath pp in GetDataSourceParameters(cf.DataSource, ConcatPath(path, control.Name, cf.Name)))
 					yield return pp;
 			}
 		}
