@@ -45,9 +45,9 @@ namespace DevExpress.XtraReports.LightSwitch {
 			return (T)prop.Value;
 		}
 		internal static T GetProperty_<T>(this IEnumerable<IProperty> properties, string propertyName) {
-			// This passes a null object, so the properties delegate dereferences null and the call
-			// throws. The properties argument is never read.
-			var prop = GetPropertyDef<IEntityDetails>(null, (details => { return details.Properties; }), propertyName);
+			var prop = properties.FirstOrDefault(p => p.Name == propertyName);
+			if(prop == null)
+				throw new ArgumentException(string.Format("Cannot find propertyName {0}", propertyName));
 			return (T)prop.Value;
 		}
 	}
