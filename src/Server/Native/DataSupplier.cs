@@ -22,18 +22,16 @@ namespace DevExpress.XtraReports.LightSwitch.Server.Native
                 return;
             }
             
-            var soruce = GetDataSource(e.DataSourceName, e.CollectionName, e.IsQuery, e.Parameters);
+            var source = GetDataSource(e.DataSourceName, e.CollectionName, e.IsQuery, e.Parameters);
             // An executable source is run first, so the list is built from its Result rather than
             // from the query object itself.
-            var executable = soruce as IExecutableWithResult;
+            var executable = source as IExecutableWithResult;
             if (executable != null)
             {
                 executable.Execute();
-                soruce = executable.Result;
+                source = executable.Result;
             }
-            IList list = FakedListCreator.CreateFakedList(soruce);
-            e.List = list;
-            
+            e.List = FakedListCreator.CreateFakedList(source);
         }
 
         private static object GetDataSource(string dataSourceName, string collectionName, bool isQuery, ReadOnlyCollection<Parameter> parameters)
@@ -46,7 +44,7 @@ namespace DevExpress.XtraReports.LightSwitch.Server.Native
                 var method = dataSource.GetType().GetMethod(collectionName);
                 // Parameter values are passed in collection order and must line up with the query
                 // method's signature.
-                var result = method.Invoke(dataSource, Array.ConvertAll(parameters.ToArray(), x => (object)x.Value));
+                var result = method.Invoke(dataSource, Array.ConvertAll(parameters.ToArray(), x => x.Value));
                 // A query that returns a single non-enumerable value is wrapped in a one-element
                 // array so it can still be listed.
                 return (result as IEnumerable) == null ? new object[] { result } : result;
