@@ -40,15 +40,13 @@ namespace DevExpress.XtraReports.LightSwitch.Server.Native
         {
             // Skips framework assemblies by name prefix. First throws InvalidOperationException if
             // no other loaded assembly defines this type.
-            Type result =
-                (from appDomain in AppDomain.CurrentDomain.GetAssemblies()
+            return
+                (from assembly in AppDomain.CurrentDomain.GetAssemblies()
                  where excludedAssemblyPrefixes.All(
-                     prefix => !appDomain.FullName.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
-                 from type in appDomain.GetTypes()
+                     prefix => !assembly.FullName.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
+                 from type in assembly.GetTypes()
                  where type.FullName == "LightSwitchApplication.Implementation.XtraReportsServiceDataDomainService"
                  select type).First();
-
-            return result;
         }
     }
 }

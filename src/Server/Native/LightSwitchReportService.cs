@@ -51,11 +51,11 @@ namespace DevExpress.XtraReports.LightSwitch.Server.Native
             // Nested types keep their '+' in FullName, so their last segment never equals a plain
             // short name.
             var types = 
-                from appDomain in AppDomain.CurrentDomain.GetAssemblies()
+                from assembly in AppDomain.CurrentDomain.GetAssemblies()
                 where excludedAssemblyPrefixes.All(
-                    prefix => !appDomain.FullName.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) &&
-                      appDomain.GetName().Name.EndsWith(".Server")
-                from type in appDomain.GetTypes()
+                    prefix => !assembly.FullName.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) &&
+                      assembly.GetName().Name.EndsWith(".Server")
+                from type in assembly.GetTypes()
                 where !type.IsAbstract && type.FullName.Split(typeNameSeparator).Last() == reportName
                 select type;
             // If several types share the short name, the first one in assembly and type order is
