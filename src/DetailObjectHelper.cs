@@ -4,6 +4,7 @@ using System.Collections;
 using System.Linq;
 using Microsoft.LightSwitch.Details;
 using Microsoft.LightSwitch;
+using DevExpress.XtraReports.Native;
 
 namespace DevExpress.XtraReports.LightSwitch {
 	/// <summary>
@@ -26,7 +27,7 @@ namespace DevExpress.XtraReports.LightSwitch {
 					return p;
 			}
 			String errorMessage =
-				propertyName == "XtraReportsServiceData"
+				propertyName == LSConstants.XtraReportsDomainServicePropertyName
 				? "Cannot find the XtraReportService data source. Please make sure that you added it to the application data sources."
 				: string.Format("Cannot find propertyName {0}", propertyName);
 			throw new ArgumentException(errorMessage);

@@ -4,6 +4,7 @@ using System.Linq;
 using DevExpress.Xpf.Printing.Service.DataContracts;
 using DevExpress.XtraPrinting.Native;
 using DevExpress.XtraReports.UI;
+using DevExpress.XtraReports.Native;
 using System.ServiceModel;
 using System.ServiceModel.DomainServices.Server;
 
@@ -45,7 +46,7 @@ namespace DevExpress.XtraReports.LightSwitch.Server.Native
                  where excludedAssemblyPrefixes.All(
                      prefix => !assembly.FullName.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
                  from type in assembly.GetTypes()
-                 where type.FullName == "LightSwitchApplication.Implementation.XtraReportsServiceDataDomainService"
+                 where type.FullName == LSConstants.XtraReportsDomainServiceTypeName
                  select type).First();
         }
     }
