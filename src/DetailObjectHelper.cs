@@ -19,7 +19,7 @@ namespace DevExpress.XtraReports.LightSwitch {
 		/// Name matching is ordinal and case-sensitive. A missing XtraReportsServiceData property
 		/// gets a message that points at the data source setup.
 		/// </summary>
-		internal static IProperty GetPropertyDef<T>(IObjectWithDetails obj, System.Func<T, IDetailsSet> properties, string propertyName) {
+		internal static IProperty GetPropertyDef<T>(IObjectWithDetails obj, Func<T, IDetailsSet> properties, string propertyName) {
 			// The cast to T throws InvalidCastException when obj is not a T.
 			var allProperties = properties((T)obj).All();
 			foreach(IProperty p in allProperties) {
@@ -39,7 +39,7 @@ namespace DevExpress.XtraReports.LightSwitch {
 			var prop = GetPropertyDef<IEntityObject>(obj, EntityObjectProperties, propertyName);
 			prop.Value = value;
 		}
-		internal static T GetProperty<O, T>(this O obj, System.Func<O, IDetailsSet> properties, string propertyName) where O : IObjectWithDetails {
+		internal static T GetProperty<O, T>(this O obj, Func<O, IDetailsSet> properties, string propertyName) where O : IObjectWithDetails {
 			var prop = GetPropertyDef(obj, properties, propertyName);
 			// The cast throws when the stored value is not a T. An unboxing cast also throws on
 			// null when T is a value type.

@@ -36,7 +36,7 @@ namespace DevExpress.XtraReports.LightSwitch.Server.Native
             // a placeholder request.
             var oldUser = System.Web.HttpContext.Current.User;
             System.Web.HttpContext.Current = new System.Web.HttpContext(new System.Web.Hosting.SimpleWorkerRequest(
-                "dummy.aspx", null, System.IO.TextWriter.Null))
+                "dummy.aspx", null, TextWriter.Null))
             {
                 User = oldUser
             };

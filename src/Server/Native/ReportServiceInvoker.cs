@@ -33,8 +33,8 @@ namespace DevExpress.XtraReports.LightSwitch.Server.Native {
 			};
 			PrintingServiceKnownTypeContainer.RegisterKnownTypes(DataContractKnownTypes.Enumerate());
 		}
-		static System.Runtime.Serialization.DataContractSerializer CreateSerializer(Type type) {
-			return new System.Runtime.Serialization.DataContractSerializer(type, PrintingServiceKnownTypeContainer.GetKnownTypes(null));
+		static DataContractSerializer CreateSerializer(Type type) {
+			return new DataContractSerializer(type, PrintingServiceKnownTypeContainer.GetKnownTypes(null));
 		}
 
 		internal static Dictionary<string, Func<LightSwitchReportService, object[], object>> MethodMapping {

@@ -1,6 +1,3 @@
-#region Using Directives
-#endregion
-
 namespace DevExpress.XtraReports.Native {
 	/// <summary>
 	/// An object containing bunch of strings that are used to get access to API of LightSwitch
